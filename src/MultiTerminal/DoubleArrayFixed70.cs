@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace MultiTerminal
+{
+    public sealed class DoubleArrayFixed70 : IEnumerable, IEnumerable<double>
+    {
+        private double[] NullBasedArray;
+
+        public DoubleArrayFixed70()
+        {
+            // Exactly 70 zero-initialised doubles, addressed zero-based: valid indices are 0
+            // through 69.
+            NullBasedArray = new double[70];
+        }
+
+        public DoubleArrayFixed70 Clone()
+        {
+            DoubleArrayFixed70 val = new DoubleArrayFixed70();
+            // Copies all 70 values into a fresh instance; the two do not share storage.
+            Array.Copy(NullBasedArray, val.NullBasedArray, 70);
+            return val;
+        }
+
+        [IndexerName("index")]
+        internal double this[int param]
+        {
+            // Index passes straight through, so 70 or a negative index throws
+            // IndexOutOfRangeException.
+            get { return NullBasedArray[param - 0]; }
+            set { NullBasedArray[param - 0] = value; }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return NullBasedArray.GetEnumerator();
+        }
+
+        public IEnumerator<double> GetEnumerator()
+        {
+            return ((IEnumerable<double>)NullBasedArray).GetEnumerator();
+        }
+
+        /// <summary>
+        /// Uses double != per slot, so a NaN in the same slot of both makes them unequal, including
+        /// an instance with itself.
+        /// </summary>
+        public static bool operator ==(DoubleArrayFixed70 a, DoubleArrayFixed70 b)
+        {
+            for (int i = 0; i < 70; i++)
+            {
+                if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
+            }
+
+            return true;
+        }
+
+        public static bool operator !=(DoubleArrayFixed70 a, DoubleArrayFixed70 b)
+        {
+            for (int i = 0; i < 70; i++)
+            {
+                if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;
+            }
+
+            return false;
+        }
+    }
+}

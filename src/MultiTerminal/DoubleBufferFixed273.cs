@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace MultiTerminal
+{
+    public sealed class DoubleBufferFixed273 : IEnumerable, IEnumerable<double>
+    {
+        private double[] NullBasedArray;
+
+        public DoubleBufferFixed273()
+        {
+            // Exactly 273 zero-initialised doubles, addressed zero-based: valid indices are 0
+            // through 272.
+            NullBasedArray = new double[273];
+        }
+
+        public DoubleBufferFixed273 Clone()
+        {
+            DoubleBufferFixed273 val = new DoubleBufferFixed273();
+            // Copies all 273 values into a fresh instance; the two do not share storage.
+            Array.Copy(NullBasedArray, val.NullBasedArray, 273);
+            return val;
+        }
+
+        [IndexerName("index")]
+        internal double this[int param]
+        {
+            // Index passes straight through, so 273 or a negative index throws
+            // IndexOutOfRangeException.
+            get { return NullBasedArray[param - 0]; }
+            set { NullBasedArray[param - 0] = value; }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return NullBasedArray.GetEnumerator();
+        }
+
+        public IEnumerator<double> GetEnumerator()
+        {
+            return ((IEnumerable<double>)NullBasedArray).GetEnumerator();
+        }
+
+        /// <summary>
+        /// Uses double != per slot, so NaN in a slot makes this return false even for the same
+        /// instance.
+        /// </summary>
+        public static bool operator ==(DoubleBufferFixed273 a, DoubleBufferFixed273 b)
+        {
+            for (int i = 0; i < 273; i++)
+            {
+                if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
+            }
+
+            return true;
+        }
+
+        public static bool operator !=(DoubleBufferFixed273 a, DoubleBufferFixed273 b)
+        {
+            for (int i = 0; i < 273; i++)
+            {
+                if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;
+            }
+
+            return false;
+        }
+    }
+}
