@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed class DoubleArrayFixed273 : IEnumerable, IEnumerable<double>
     {
-        private double[] NullBasedArray;
+        internal double[] NullBasedArray;
 
         public DoubleArrayFixed273()
         {

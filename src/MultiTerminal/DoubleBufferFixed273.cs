@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed class DoubleBufferFixed273 : IEnumerable, IEnumerable<double>
     {
-        private double[] NullBasedArray;
+        internal double[] NullBasedArray;
 
         public DoubleBufferFixed273()
         {

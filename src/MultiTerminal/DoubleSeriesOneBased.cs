@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed partial class DoubleSeriesOneBased : IEnumerable, IEnumerable<double>
     {
-        private double[] NullBasedArray;
+        internal double[] NullBasedArray;
 
         /// <summary>
         /// UpperIndex is defined outside this file; valid one-based positions run 1 through

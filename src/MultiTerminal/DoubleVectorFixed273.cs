@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed class DoubleVectorFixed273 : IEnumerable, IEnumerable<double>
     {
-        private double[] NullBasedArray;
+        internal double[] NullBasedArray;
 
         public DoubleVectorFixed273()
         {

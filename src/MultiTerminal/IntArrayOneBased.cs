@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed partial class IntArrayOneBased : IEnumerable, IEnumerable<int>
     {
-        private int[] NullBasedArray;
+        internal int[] NullBasedArray;
 
         /// <summary>
         /// UpperIndex is defined outside this file; the constructor sizes storage from it, so valid

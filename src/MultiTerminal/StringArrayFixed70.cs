@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed class StringArrayFixed70 : IEnumerable, IEnumerable<string>
     {
-        private string[] NullBasedArray;
+        internal string[] NullBasedArray;
 
         public StringArrayFixed70()
         {

@@ -7,7 +7,7 @@ namespace MultiTerminal
 {
     public sealed partial class StringArrayOneBased : IEnumerable, IEnumerable<string>
     {
-        private string[] NullBasedArray;
+        internal string[] NullBasedArray;
 
         /// <summary>
         /// UpperIndex is defined outside this file; storage holds UpperIndex strings, reached as
