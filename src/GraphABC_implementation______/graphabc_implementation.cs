@@ -587,7 +587,7 @@ GraphABC.GraphABC.SetWindowCaption("MULTITERMINAL.GRAPH.BOT.XXI.BINANCE");
 
 GetConfig();
 GetIndex();
-AskApi("https://api.binance.com/api/v1/exchangeInfo", "GET", ref html);
+AskApi(ApiAddress + "/api/v1/exchangeInfo", "GET", ref html);
 GetLimits();
 while (true)
 {
@@ -600,7 +600,7 @@ if (start1 > 0)
   price[i_idx].NullBasedArray[i_a] = price[i_idx].NullBasedArray[i_a - (1)];
   }
 }
-AskApi("https://api.binance.com/api/v3/ticker/price", "GET", ref html);
+AskApi(ApiAddress + "/api/v3/ticker/price", "GET", ref html);
 ParsingPrice();
 // On the first poll every history slot is filled with the first price. The average and the chart
 // then start from a flat baseline.
@@ -628,10 +628,11 @@ for (CurrentIndex = 1; CurrentIndex <= i_max; ++CurrentIndex)
  // Percent move against that average. For example, an average of 200 and a current price of 203
  // give 1.5.
  perc_price = 100 * (price[CurrentIndex].NullBasedArray[0] / sred_price - 1);
- active = active + buy.NullBasedArray[CurrentIndex-0] * price[CurrentIndex].NullBasedArray[0];
  
 
  Area();
+ // Counted after Area, so a pair that Area has just bought or sold is valued once.
+ active = active + buy.NullBasedArray[CurrentIndex-0] * price[CurrentIndex].NullBasedArray[0];
  IF_percent();
  ColumnIndex = ColumnIndex+1;
 }
@@ -668,17 +669,17 @@ public static void EnsureInitialized()
 // initialization =======================================================
 public static void InitializeState()
 {
-if (x1 == null) x1 = new IntArrayOneBased();
-if (y1 == null) y1 = new IntArrayOneBased();
-if (x2 == null) x2 = new IntArrayOneBased();
-if (y2 == null) y2 = new IntArrayOneBased();
+if (x1 is null) x1 = new IntArrayOneBased();
+if (y1 is null) y1 = new IntArrayOneBased();
+if (x2 is null) x2 = new IntArrayOneBased();
+if (y2 is null) y2 = new IntArrayOneBased();
 html = "";
 if (simbol == null) simbol = new SymbolTable();
 if (price == null) price = new PriceTable();
-if (startPrice == null) startPrice = new DoubleArrayFixed273();
-if (buy == null) buy = new DoubleBufferFixed273();
-if (buyPrice == null) buyPrice = new DoubleVectorFixed273();
-if (ind == null) ind = new StringArrayOneBased();
+if (startPrice is null) startPrice = new DoubleArrayFixed273();
+if (buy is null) buy = new DoubleBufferFixed273();
+if (buyPrice is null) buyPrice = new DoubleVectorFixed273();
+if (ind is null) ind = new StringArrayOneBased();
 PABCSystem.PABCSystem.TextFileInit(ref InputFile);
 PABCSystem.PABCSystem.TextFileInit(ref flog);
 PABCSystem.PABCSystem.TextFileInit(ref fact);
@@ -688,8 +689,8 @@ profitsumstr = "";
 persprofit = "";
 setBUY = "";
 setSELL = "";
-if (ticksize == null) ticksize = new DoubleArrayOneBased();
-if (stepsize == null) stepsize = new DoubleSeriesOneBased();
+if (ticksize is null) ticksize = new DoubleArrayOneBased();
+if (stepsize is null) stepsize = new DoubleSeriesOneBased();
 }
 }
 
