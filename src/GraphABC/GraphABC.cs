@@ -215,13 +215,12 @@ public class GraphABCBrush
 
 public class GraphABCFont
 {
-    public string Name = "Arial";
     public float Size = 10;
     public FontStyle Style = FontStyle.Regular;
 
     public Font NETFont()
     {
-        return new Font(Name, Size, Style);
+        return new Font("Arial", Size, Style);
     }
 }
 
