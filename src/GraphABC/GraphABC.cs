@@ -56,7 +56,8 @@ public static class GraphABC
 
     public static int TextHeight(string s)
     {
-        lock (Impl.graphControl) return (int)Math.Ceiling(Impl.bufferGraphics.MeasureString(s, Impl._Font.NETFont()).Height);
+        using (Font font = Impl._Font.NETFont())
+            lock (Impl.graphControl) return (int)Math.Ceiling(Impl.bufferGraphics.MeasureString(s, font).Height);
     }
 
     /// <summary>Runs a change of the window on the window's thread.</summary>
