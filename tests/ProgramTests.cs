@@ -8,6 +8,15 @@ namespace MultiTerminal.Tests
     public class ProgramTests : TerminalTest
     {
         [Fact]
+        public void InitializeStateCreatesTheArraysThatAreMissing()
+        {
+            Program.x1 = null;
+            Program.startPrice = null;
+            Program.InitializeState();
+            Assert.True(Program.x1 != null && Program.startPrice != null && new DoubleArrayFixed70() != null);
+        }
+
+        [Fact]
         public void GetConfigReadsTheEightLinesInOrder()
         {
             File.WriteAllText("config.cfg", "1.5 percent up\nAUTO\n2.5\nMANUAL\n7 seconds\n50\n2000.5\n0.1\n");

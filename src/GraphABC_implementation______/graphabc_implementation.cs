@@ -669,17 +669,17 @@ public static void EnsureInitialized()
 // initialization =======================================================
 public static void InitializeState()
 {
-if (x1 is null) x1 = new IntArrayOneBased();
-if (y1 is null) y1 = new IntArrayOneBased();
-if (x2 is null) x2 = new IntArrayOneBased();
-if (y2 is null) y2 = new IntArrayOneBased();
+if (x1 == null) x1 = new IntArrayOneBased();
+if (y1 == null) y1 = new IntArrayOneBased();
+if (x2 == null) x2 = new IntArrayOneBased();
+if (y2 == null) y2 = new IntArrayOneBased();
 html = "";
 if (simbol == null) simbol = new SymbolTable();
 if (price == null) price = new PriceTable();
-if (startPrice is null) startPrice = new DoubleArrayFixed273();
-if (buy is null) buy = new DoubleBufferFixed273();
-if (buyPrice is null) buyPrice = new DoubleVectorFixed273();
-if (ind is null) ind = new StringArrayOneBased();
+if (startPrice == null) startPrice = new DoubleArrayFixed273();
+if (buy == null) buy = new DoubleBufferFixed273();
+if (buyPrice == null) buyPrice = new DoubleVectorFixed273();
+if (ind == null) ind = new StringArrayOneBased();
 PABCSystem.PABCSystem.TextFileInit(ref InputFile);
 PABCSystem.PABCSystem.TextFileInit(ref flog);
 PABCSystem.PABCSystem.TextFileInit(ref fact);
@@ -689,8 +689,8 @@ profitsumstr = "";
 persprofit = "";
 setBUY = "";
 setSELL = "";
-if (ticksize is null) ticksize = new DoubleArrayOneBased();
-if (stepsize is null) stepsize = new DoubleSeriesOneBased();
+if (ticksize == null) ticksize = new DoubleArrayOneBased();
+if (stepsize == null) stepsize = new DoubleSeriesOneBased();
 }
 }
 

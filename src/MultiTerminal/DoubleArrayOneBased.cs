@@ -46,10 +46,11 @@ namespace MultiTerminal
 
         /// <summary>
         /// Uses double != per slot, so NaN makes an instance unequal to itself; a null operand
-        /// throws.
+        /// equals only null.
         /// </summary>
         public static bool operator ==(DoubleArrayOneBased a, DoubleArrayOneBased b)
         {
+            if (a is null || b is null) return (a is null) == (b is null);
             for (int i = 0; i < UpperIndex; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
@@ -60,6 +61,7 @@ namespace MultiTerminal
 
         public static bool operator !=(DoubleArrayOneBased a, DoubleArrayOneBased b)
         {
+            if (a is null || b is null) return (a is null) != (b is null);
             for (int i = 0; i < UpperIndex; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;

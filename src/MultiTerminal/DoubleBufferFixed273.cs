@@ -49,6 +49,7 @@ namespace MultiTerminal
         /// </summary>
         public static bool operator ==(DoubleBufferFixed273 a, DoubleBufferFixed273 b)
         {
+            if (a is null || b is null) return (a is null) == (b is null);
             for (int i = 0; i < 273; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
@@ -59,6 +60,7 @@ namespace MultiTerminal
 
         public static bool operator !=(DoubleBufferFixed273 a, DoubleBufferFixed273 b)
         {
+            if (a is null || b is null) return (a is null) != (b is null);
             for (int i = 0; i < 273; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;

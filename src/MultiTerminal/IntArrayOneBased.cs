@@ -47,11 +47,12 @@ namespace MultiTerminal
         }
 
         /// <summary>
-        /// Compares element by element over UpperIndex entries; a null operand throws
-        /// NullReferenceException.
+        /// Compares element by element over UpperIndex entries; a null operand equals
+        /// only null.
         /// </summary>
         public static bool operator ==(IntArrayOneBased a, IntArrayOneBased b)
         {
+            if (a is null || b is null) return (a is null) == (b is null);
             for (int i = 0; i < UpperIndex; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
@@ -62,6 +63,7 @@ namespace MultiTerminal
 
         public static bool operator !=(IntArrayOneBased a, IntArrayOneBased b)
         {
+            if (a is null || b is null) return (a is null) != (b is null);
             for (int i = 0; i < UpperIndex; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;

@@ -49,10 +49,11 @@ namespace MultiTerminal
         }
 
         /// <summary>
-        /// Uses ordinal string equality per slot; a null operand throws NullReferenceException.
+        /// Uses ordinal string equality per slot; a null operand equals only null.
         /// </summary>
         public static bool operator ==(StringArrayFixed70 a, StringArrayFixed70 b)
         {
+            if (a is null || b is null) return (a is null) == (b is null);
             for (int i = 0; i < 70; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
@@ -63,6 +64,7 @@ namespace MultiTerminal
 
         public static bool operator !=(StringArrayFixed70 a, StringArrayFixed70 b)
         {
+            if (a is null || b is null) return (a is null) != (b is null);
             for (int i = 0; i < 70; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;

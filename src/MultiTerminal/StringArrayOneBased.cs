@@ -52,10 +52,11 @@ namespace MultiTerminal
         }
 
         /// <summary>
-        /// Compares ordinally over UpperIndex slots; a null operand throws NullReferenceException.
+        /// Compares ordinally over UpperIndex slots; a null operand equals only null.
         /// </summary>
         public static bool operator ==(StringArrayOneBased a, StringArrayOneBased b)
         {
+            if (a is null || b is null) return (a is null) == (b is null);
             for (int i = 0; i < UpperIndex; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
@@ -66,6 +67,7 @@ namespace MultiTerminal
 
         public static bool operator !=(StringArrayOneBased a, StringArrayOneBased b)
         {
+            if (a is null || b is null) return (a is null) != (b is null);
             for (int i = 0; i < UpperIndex; i++)
             {
                 if (a.NullBasedArray[i] != b.NullBasedArray[i]) return true;
