@@ -105,6 +105,14 @@ namespace MultiTerminal.Tests
             Assert.Equal(Color.FromArgb(80, 20, 20).ToArgb(), Pixel(84, 65));
             Assert.Equal(Color.DarkRed.ToArgb(), Pixel(122, 44));
             Assert.Equal(Color.FromArgb(100, 100, 180).ToArgb(), Pixel(150, 82));
+
+            // A symbol the exchange lacks keeps price 0: its flat chart still lies in its tile.
+            Pair(19, "NOPEUSDT", 0, 0);
+            Program.CurrentIndex = 19;
+            Program.ColumnIndex = 2;
+            Program.perc_price = double.NaN;
+            Program.Area();
+            Assert.Equal(Color.FromArgb(100, 100, 180).ToArgb(), Pixel(200, 82));
         }
 
         [Fact]

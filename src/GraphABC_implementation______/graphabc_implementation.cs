@@ -338,8 +338,9 @@ double u;
 var values = new double[70];
 for (int i1 = 69; i1 >= 0; --i1) values[i1] = (5.0E07 * price[i].NullBasedArray[i1]);
 
-// A flat history would make Max equal Min. Nudging the oldest value keeps the scale u finite.
-if (values.Max() == values.Min()) values[69]=values[69]*1.0001;
+// A flat history would make Max equal Min. Nudging the oldest value keeps the scale u finite; an
+// all-zero history, left by a symbol the exchange lacks, is nudged to 1.
+if (values.Max() == values.Min()) values[69]=(values[69] == 0) ? 1 : values[69]*1.0001;
 u = 35.0/(PABCSystem.PABCSystem.Sqr(values.Max()*(values.Max()-values.Min()))-values.Min());
 GraphABC.GraphABC.MoveTo(x1.NullBasedArray[i-1]+7, (int)(PABCSystem.PABCSystem.Round(y2.NullBasedArray[i-1]-4-(PABCSystem.PABCSystem.Sqr(values[69]*(values[69]-values.Min())) * u))));
 // Draws from the oldest value at the tile's left + 7 to the newest, one pixel per sample, so 70 px
