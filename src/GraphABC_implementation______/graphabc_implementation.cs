@@ -57,12 +57,13 @@ public static void ChangeFormClientSize(int w,int h)
       
 public static void ResizeHelper()
 {
-  // The Graphics made from a window handle is replaced after a resize. The transform and smoothing
-  // mode are carried over, and the lock keeps other users of graphControl out while the object is
-  // swapped.
+  // The Graphics made from a window handle is replaced, and the old one disposed, after a resize.
+  // The transform and smoothing mode are carried over, and the lock keeps other users of
+  // graphControl out while the object is swapped.
   Monitor.Enter(graphControl);
   System.Drawing.Drawing2D.SmoothingMode sm = mainGraphics.SmoothingMode;
   Matrix t = mainGraphics.Transform;
+  mainGraphics.Dispose();
   mainGraphics = System.Drawing.Graphics.FromHwnd(GraphABC_implementation______.graphControl.Handle);
   mainGraphics.Transform = t;
   mainGraphics.SmoothingMode = sm;
