@@ -278,7 +278,7 @@ namespace GraphABCHelper_implementation______
 public class GraphABCHelper_implementation______
 {
     /// <summary>The module's initialiser: InitForm sets the helper's brush and pen.</summary>
-    public static void ej()
+    public static void RunModuleInit()
     {
     }
 }

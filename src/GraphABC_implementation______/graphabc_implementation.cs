@@ -660,9 +660,9 @@ public static void EnsureInitialized()
     PABCSystem.PABCSystem.IsConsoleApplication = false;
     PABCSystem.PABCSystem.__CONFIG__.Add("locale","ru");
     PABCSystem.PABCSystem.__CONFIG__.Add("full_locale","ru-RU");
-    PABCSystem_implementation______.PABCSystem_implementation______.ef();
-    PABCExtensions_implementation______.PABCExtensions_implementation______.ei();
-    GraphABCHelper_implementation______.GraphABCHelper_implementation______.ej();
+    PABCSystem_implementation______.PABCSystem_implementation______.RunModuleInit();
+    PABCExtensions_implementation______.PABCExtensions_implementation______.RunModuleInit();
+    GraphABCHelper_implementation______.GraphABCHelper_implementation______.RunModuleInit();
     GraphABC_implementation______.GraphABC_implementation______.RunModuleInit();
     }
 }

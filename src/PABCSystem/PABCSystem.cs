@@ -210,7 +210,7 @@ namespace PABCSystem_implementation______
     public class PABCSystem_implementation______
     {
         /// <summary>The module's initialiser: PABCSystem's state is set where it is declared.</summary>
-        public static void ef()
+        public static void RunModuleInit()
         {
         }
     }
@@ -221,7 +221,7 @@ namespace PABCExtensions_implementation______
     public class PABCExtensions_implementation______
     {
         /// <summary>The module's initialiser: the program uses no extension that needs state.</summary>
-        public static void ei()
+        public static void RunModuleInit()
         {
         }
     }
