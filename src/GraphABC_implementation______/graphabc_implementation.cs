@@ -306,9 +306,9 @@ GraphABC.GraphABC.DrawRoundRect(x1.NullBasedArray[i-1], y1.NullBasedArray[i-1], 
 // Quantity is rounded down to a whole multiple of the pair's step size. For example, BUY_amount
 // 100, price 2.5 and step 0.1 give 100 / 2.5 / 0.1 = 400, so 40 units are bought. Balance then
 // drops by 40 * 2.5 = 100.
-buy.NullBasedArray[i-0] = PABCSystem.PABCSystem.Trunc((BUY_amount / price[i].NullBasedArray[0] / (stepsize.NullBasedArray[i-1]))) * (stepsize.NullBasedArray[i-1]);
-buyPrice.NullBasedArray[i-0] = price[i].NullBasedArray[0];
-balance = balance - buy.NullBasedArray[i-0] * price[i].NullBasedArray[0];
+buy.NullBasedArray[i] = PABCSystem.PABCSystem.Trunc((BUY_amount / price[i].NullBasedArray[0] / (stepsize.NullBasedArray[i-1]))) * (stepsize.NullBasedArray[i-1]);
+buyPrice.NullBasedArray[i] = price[i].NullBasedArray[0];
+balance = balance - buy.NullBasedArray[i] * price[i].NullBasedArray[0];
 }
 
 
@@ -321,13 +321,13 @@ GraphABC.GraphABC.DrawRoundRect(x1.NullBasedArray[i-1], y1.NullBasedArray[i-1], 
 orders = orders+1;
 // fee is the multiplier set in GetConfig, applied to the sale proceeds only. Profit is the net
 // proceeds minus the original cost of the same quantity.
-profit = fee * buy.NullBasedArray[i-0] * price[i].NullBasedArray[0] - buy.NullBasedArray[i-0] * buyPrice.NullBasedArray[i-0];
+profit = fee * buy.NullBasedArray[i] * price[i].NullBasedArray[0] - buy.NullBasedArray[i] * buyPrice.NullBasedArray[i];
 profitsum = profitsum + profit;
-balance = balance + fee * buy.NullBasedArray[i-0] * price[i].NullBasedArray[0] ;
-buyPrice.NullBasedArray[i-0] = 0;
+balance = balance + fee * buy.NullBasedArray[i] * price[i].NullBasedArray[0] ;
+buyPrice.NullBasedArray[i] = 0;
 // A zero quantity marks the tile as not held. MouseDown, Area and IF_percent all branch on buy
 // being zero or positive.
-buy.NullBasedArray[i-0] = 0;
+buy.NullBasedArray[i] = 0;
 }
 
 
@@ -367,7 +367,7 @@ PABCSystem.PABCSystem.InSet(y, PABCSystem.PABCSystem.CreateSet((PABCSystem.PABCS
 // and sells otherwise.
 if (mousebutton == 1) 
 {
-if (buy.NullBasedArray[i-0] == 0)
+if (buy.NullBasedArray[i] == 0)
 {
 if (balance > BUY_amount){ BuyNow(i);}
 }
@@ -405,7 +405,7 @@ y2.NullBasedArray[CurrentIndex-1] = (43+(int)(PABCSystem.PABCSystem.Trunc((Curre
 // Inside the band only the outline colour changes: yellow when held.
 if (PABCSystem.PABCSystem.InRangeInternal(perc_price, -perc_DOWN, perc_UP))
 {
- if (buy.NullBasedArray[CurrentIndex-0] > 0) { GraphABC.GraphABC.SetPenColor(Color.Yellow); } 
+ if (buy.NullBasedArray[CurrentIndex] > 0) { GraphABC.GraphABC.SetPenColor(Color.Yellow); } 
 else{ GraphABC.GraphABC.SetPenColor((GraphABC.GraphABC.RGB(20, 20, 20)));}
  GraphABC.GraphABC.SetBrushColor((GraphABC.GraphABC.RGB(40, 40, 40)));
 }
@@ -414,7 +414,7 @@ else{ GraphABC.GraphABC.SetPenColor((GraphABC.GraphABC.RGB(20, 20, 20)));}
 // and balance exceeds BUY_amount.
 if (perc_price > (perc_UP))
 {
-if (buy.NullBasedArray[CurrentIndex-0] > 0) { GraphABC.GraphABC.SetPenColor(Color.Yellow); } 
+if (buy.NullBasedArray[CurrentIndex] > 0) { GraphABC.GraphABC.SetPenColor(Color.Yellow); } 
 else
 {
 if (setBUY == "AUTO") {if (balance > BUY_amount) {BuyNow(CurrentIndex);}}
@@ -428,7 +428,7 @@ GraphABC.GraphABC.SetPenColor(Color.DarkGreen);
 // is only outlined in yellow.
 if (perc_price < (-perc_DOWN))
 {
-if (buy.NullBasedArray[CurrentIndex-0] > 0) 
+if (buy.NullBasedArray[CurrentIndex] > 0) 
 {
 if (setSELL == "AUTO") { SellNow(CurrentIndex);} else {GraphABC.GraphABC.SetPenColor(Color.Yellow);}
 } 
@@ -458,16 +458,16 @@ GraphABC.GraphABC.TextOut(x1.NullBasedArray[CurrentIndex-1] + 5, y1.NullBasedArr
 // PROCEDURES ===========================================================
 public static void TextIfBuy()
 {
-if (price[CurrentIndex].NullBasedArray[0] / (buyPrice.NullBasedArray[CurrentIndex-0]) - 1 > 0)
+if (price[CurrentIndex].NullBasedArray[0] / (buyPrice.NullBasedArray[CurrentIndex]) - 1 > 0)
 {
 GraphABC.GraphABC.SetFontColor(Color.Lime);
 GraphABC.GraphABC.TextOut(x1.NullBasedArray[CurrentIndex-1] + 3, y1.NullBasedArray[CurrentIndex-1] + 13, 
-"+" + PABCSystem.PABCSystem.FloatToStr((0.1 * PABCSystem.PABCSystem.Round((1000 * (price[CurrentIndex].NullBasedArray[0] / buyPrice.NullBasedArray[CurrentIndex-0] - 1)))))+" %");
+"+" + PABCSystem.PABCSystem.FloatToStr((0.1 * PABCSystem.PABCSystem.Round((1000 * (price[CurrentIndex].NullBasedArray[0] / buyPrice.NullBasedArray[CurrentIndex] - 1)))))+" %");
 }
 else
 {
 GraphABC.GraphABC.SetFontColor(GraphABC.GraphABC.RGB(255, 50, 50));
-GraphABC.GraphABC.TextOut(x1.NullBasedArray[CurrentIndex-1] + 3, y1.NullBasedArray[CurrentIndex-1] + 13, "-" + PABCSystem.PABCSystem.FloatToStr(PABCSystem.PABCSystem.Abs((0.1 * PABCSystem.PABCSystem.Round((1000 * (price[CurrentIndex].NullBasedArray[0] / buyPrice.NullBasedArray[CurrentIndex-0] - 1))))))+" %");
+GraphABC.GraphABC.TextOut(x1.NullBasedArray[CurrentIndex-1] + 3, y1.NullBasedArray[CurrentIndex-1] + 13, "-" + PABCSystem.PABCSystem.FloatToStr(PABCSystem.PABCSystem.Abs((0.1 * PABCSystem.PABCSystem.Round((1000 * (price[CurrentIndex].NullBasedArray[0] / buyPrice.NullBasedArray[CurrentIndex] - 1))))))+" %");
 }
 }
 
@@ -481,7 +481,7 @@ public static void IF_percent()
 if (perc_price > (perc_UP / 2))
 {
 GraphABC.GraphABC.SetFontColor(Color.Lime);
-if (buy.NullBasedArray[CurrentIndex-0] == 0)
+if (buy.NullBasedArray[CurrentIndex] == 0)
 {GraphABC.GraphABC.TextOut(x1.NullBasedArray[CurrentIndex-1] + 3, y1.NullBasedArray[CurrentIndex-1] + 13, "+" + PABCSystem.PABCSystem.FloatToStr(PABCSystem.PABCSystem.Round(perc_price, 1))+" %");
 } 
 else 
@@ -491,7 +491,7 @@ else
 if (perc_price < (-perc_DOWN / 2))
 {
 GraphABC.GraphABC.SetFontColor(GraphABC.GraphABC.RGB(255, 50, 50));
-if (buy.NullBasedArray[CurrentIndex-0] == 0)
+if (buy.NullBasedArray[CurrentIndex] == 0)
 {GraphABC.GraphABC.TextOut(x1.NullBasedArray[CurrentIndex-1] + 3, y1.NullBasedArray[CurrentIndex-1] + 13, PABCSystem.PABCSystem.FloatToStr(PABCSystem.PABCSystem.Round(perc_price, 1))+" %");
 } 
 
@@ -500,7 +500,7 @@ else {TextIfBuy();}
 
 if (PABCSystem.PABCSystem.InRangeInternal(perc_price, -perc_DOWN / 2, perc_UP / 2))
 {
-if (buy.NullBasedArray[CurrentIndex-0] > 0) 
+if (buy.NullBasedArray[CurrentIndex] > 0) 
 {
 TextIfBuy();
 }
@@ -599,7 +599,7 @@ if (start1 > 0)
 {
   for (int i_a = 69; i_a >= 1; --i_a) for (int i_idx = 1; i_idx <= i_max; ++i_idx) 
   {
-  price[i_idx].NullBasedArray[i_a] = price[i_idx].NullBasedArray[i_a - (1)];
+  price[i_idx].NullBasedArray[i_a] = price[i_idx].NullBasedArray[i_a - 1];
   }
 }
 AskApi(ApiAddress + "/api/v3/ticker/price", "GET", ref html);
@@ -610,8 +610,8 @@ if (start1 == 0)
 {
 for (int i_a = 1; i_a <= 69; ++i_a) for (int i_idx = 1; i_idx <= i_max; ++i_idx) 
 {
-price[i_idx].NullBasedArray[i_a - (0)] = price[i_idx].NullBasedArray[0];
-startPrice.NullBasedArray[i_idx - (0)] = price[i_idx].NullBasedArray[0];
+price[i_idx].NullBasedArray[i_a] = price[i_idx].NullBasedArray[0];
+startPrice.NullBasedArray[i_idx] = price[i_idx].NullBasedArray[0];
 }
 }
 start1 = start1+1;
@@ -634,7 +634,7 @@ for (CurrentIndex = 1; CurrentIndex <= i_max; ++CurrentIndex)
 
  Area();
  // Counted after Area, so a pair that Area has just bought or sold is valued once.
- active = active + buy.NullBasedArray[CurrentIndex-0] * price[CurrentIndex].NullBasedArray[0];
+ active = active + buy.NullBasedArray[CurrentIndex] * price[CurrentIndex].NullBasedArray[0];
  IF_percent();
  ColumnIndex = ColumnIndex+1;
 }

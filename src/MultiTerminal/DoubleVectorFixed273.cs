@@ -29,8 +29,8 @@ namespace MultiTerminal
         {
             // Index passes straight through, so 273 or a negative index throws
             // IndexOutOfRangeException.
-            get { return NullBasedArray[param - 0]; }
-            set { NullBasedArray[param - 0] = value; }
+            get { return NullBasedArray[param]; }
+            set { NullBasedArray[param] = value; }
         }
 
         IEnumerator IEnumerable.GetEnumerator()

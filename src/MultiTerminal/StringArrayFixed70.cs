@@ -34,8 +34,8 @@ namespace MultiTerminal
         [IndexerName("index")]
         internal string this[int param]
         {
-            get { return NullBasedArray[param - 0]; }
-            set { NullBasedArray[param - 0] = value; }
+            get { return NullBasedArray[param]; }
+            set { NullBasedArray[param] = value; }
         }
 
         IEnumerator IEnumerable.GetEnumerator()
