@@ -645,7 +645,7 @@ active = PABCSystem.PABCSystem.Round((active + balance) * 100) / 100.0;
 profitsumstr = PABCSystem.PABCSystem.FloatToStr(PABCSystem.PABCSystem.Round(profitsum * 100) / 100.0);
 persprofit = PABCSystem.PABCSystem.FloatToStr(0.1 * PABCSystem.PABCSystem.Round(1000 * profitsum / startbalance));
 
-GraphABC.GraphABC.SetWindowCaption("MULTITERMINAL.GRAPH.BOT.XXI.BINANCE      ::      " + (PABCSystem.PABCSystem.IntToStr((long)i_max)) + " pairs to USDT     ::      " + (PABCSystem.PABCSystem.IntToStr((long)orders)) + "  BUY-SELL completed      ::      " 
+GraphABC.GraphABC.SetWindowCaption("MULTITERMINAL.GRAPH.BOT.XXI.BINANCE      ::      " + (PABCSystem.PABCSystem.IntToStr(i_max)) + " pairs to USDT     ::      " + (PABCSystem.PABCSystem.IntToStr(orders)) + "  BUY-SELL completed      ::      " 
 + (PABCSystem.PABCSystem.Chr(931).ToString()) + " profit $: " + profitsumstr + " (" + persprofit + " %)      ::      " + (PABCSystem.PABCSystem.Chr(931).ToString()) + " assets $:  " + (PABCSystem.PABCSystem.FloatToStr(active)) + "      ::      balance: " 
 + PABCSystem.PABCSystem.FloatToStr(PABCSystem.PABCSystem.Round(balance * 100) / 100.0) + " $");
 
